@@ -1,0 +1,10 @@
+using System.Threading.Tasks;
+
+namespace OPIBridge.Data.Interface
+{
+    public interface IDataRecovery
+    {
+        Task ResetLockedEFTClients();
+        Task ResetPendingTransactions();
+    }
+}

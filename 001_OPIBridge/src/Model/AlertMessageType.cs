@@ -1,0 +1,10 @@
+namespace OPIBridge.Model
+{
+    public enum AlertMessageType
+    {
+        Success,
+        Info,
+        Warning,
+        Danger
+    }
+}
