@@ -55,7 +55,7 @@ namespace OPIBridge
             if (!File.Exists(settingsFile))
             {
                 Directory.CreateDirectory(Path.GetDirectoryName(settingsFile));
-                File.WriteAllText(settingsFile, "{\"urls\": \"http://::5042;http://0.0.0.0:5042\", \"environment\": \"Production\"}");
+                File.WriteAllText(settingsFile, "{\"urls\": \"http://[::]:5042\", \"environment\": \"Production\"}");
             }
             Settings settings = null;
             try

@@ -12,7 +12,7 @@ namespace OPIBridge
         /// certificate checks at startup.
         /// </summary>
         [Required]
-        public string Urls { get; set; } = "http://::5042;http://0.0.0.0:5042";
+        public string Urls { get; set; } = "http://[::]:5042";
 
         public string CertificateFileName { get; set; }
         public string CertificatePassword { get; set; }

@@ -7,11 +7,14 @@ using Microsoft.OpenApi.Models;
 using System;
 using OPIBridge.Data;
 using OPIBridge.Data.Interface;
+using OPIBridge.Backend;
+using OPIBridge.Backend.Interface;
 using AutoMapper;
 using OPIBridge.Util;
 using OPIBridge.Model.OPI;
 using OPIBridge.Model;
 using Serilog;
+using Transaction = OPIBridge.Model.Transaction;
 
 namespace OPIBridge
 {
@@ -72,6 +75,7 @@ namespace OPIBridge
             // All repositories are singletons and share this single database factory for the whole
             // process.
             services.AddSingleton<IDbFactory, SqLiteDbFactory>();
+            services.AddSingleton<IEFTClientConnection, EFTClientConnection>();
             services.AddSingleton<IOPIRepository, OPIRepository>();
             services.AddSingleton<IPointOfSaleRepository, PointOfSaleRepository>();
             services.AddSingleton<ITxnRepository, TxnRepository>();

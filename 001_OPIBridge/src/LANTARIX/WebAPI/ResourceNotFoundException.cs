@@ -1,0 +1,11 @@
+using System;
+
+namespace LANTARIX.WebAPI
+{
+    public class ResourceNotFoundException : Exception
+    {
+        public ResourceNotFoundException(string message) : base(message)
+        {
+        }
+    }
+}

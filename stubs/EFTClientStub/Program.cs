@@ -1,0 +1,9 @@
+namespace EFTClientStub
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+        }
+    }
+}
