@@ -14,8 +14,8 @@ using System.Threading.Tasks;
 namespace OPIBridge.Pages.PointOfSales
 {
     /// <summary>
-    /// Razor page for adding a workstation linked to a site and an EFT client. There is no OnGet,
-    /// so the dropdown lists are filled only when the page is re-rendered after a failed post.
+    /// Razor page for adding a workstation linked to a site and an EFT client. OnGet fills the
+    /// dropdown lists for the empty form; a failed post fills them again before re-rendering.
     /// </summary>
     public class CreateModel : PageModel
     {
@@ -49,6 +49,15 @@ namespace OPIBridge.Pages.PointOfSales
             this.EFTClientRepository = EFTClientRepository;
         }
 
+
+        /// <summary>
+        /// OnGet
+        /// </summary>
+        public void OnGet()
+        {
+            SetSites();
+            SetEFTClients();
+        }
 
         /// <summary>
         /// Any path that returns Page() must call SetSites and SetEFTClients first, because the
