@@ -172,10 +172,10 @@ namespace OPIBridge
                 {
                     var dataRecovery = (dbRecovery as IDataRecovery);
                     Console.WriteLine("Reset locked EFT-Clients...");
-                    dataRecovery.ResetLockedEFTClients();
+                    dataRecovery.ResetLockedEFTClients().Wait();
                     Console.WriteLine("Done!");
                     Console.WriteLine("Fix pending transactions...");
-                    dataRecovery.ResetPendingTransactions();
+                    dataRecovery.ResetPendingTransactions().Wait();
                     Console.WriteLine("Done!");
                 }
 
