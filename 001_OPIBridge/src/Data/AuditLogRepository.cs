@@ -1,6 +1,8 @@
+using Dapper;
 using LANTARIX.WebAPI.Data;
 using LANTARIX.WebAPI;
 using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
 using OPIBridge.Data.Interface;
 using OPIBridge.Model;
 using System.Threading.Tasks;
@@ -8,11 +10,24 @@ using System;
 
 namespace OPIBridge.Data
 {
+    /// <summary>
+    /// Writes user actions to the AuditLog table; the user and the content are stored as JSON.
+    /// </summary>
     public class AuditLogRepository : OPIRepositoryBase<AuditLogRepository, IDbFactory>, IAuditLogRepository
     {
-        public Task LogUserActionAsync(IAuditLogUserDetails user, string action, object content)
+        public AuditLogRepository(IDbFactory dbFactory, ILogger<AuditLogRepository> log)
         {
-            throw new NotImplementedException();
+            this.dbFactory = dbFactory;
+            this.log = log;
+        }
+
+        public async Task LogUserActionAsync(IAuditLogUserDetails user, string action, object content)
+        {
+            using (var db = dbFactory.CreateWriteDb())
+            {
+                await db.ExecuteAsync("INSERT INTO AuditLog (User, Action, Content, InsertionDateTime) VALUES (@User, @action, @Content, @InsertionDateTime)",
+                    new { User = JsonConvert.SerializeObject(user), action, Content = JsonConvert.SerializeObject(content), InsertionDateTime = DateTime.Now });
+            }
         }
     }
 }
