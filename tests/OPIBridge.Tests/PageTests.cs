@@ -69,7 +69,7 @@ namespace OPIBridge.Tests
         private async Task<(Site, EFTClient, PointOfSale)> AddWorkstationAsync()
         {
             var site = await host.Get<ISiteRepository>().AddUpdateSiteAsync(new Site { Name = "Hotel", OPISiteId = "HOTEL1" });
-            var client = await host.Get<IEFTClientRepository>().AddUpdateEFTClientAsync(new EFTClient { Name = "Desk", Address = "10.0.0.5", Port = 6000, CloudMode = true, CloudUsername = "user", CloudPassword = "secret", CloudPairingCode = "1234" });
+            var client = await host.Get<IEFTClientRepository>().AddUpdateEFTClientAsync(new EFTClient { Name = "Desk", Address = "127.0.0.1", Port = 6000, CloudMode = true, CloudUsername = "user", CloudPassword = "secret", CloudPairingCode = "1234" });
             var pos = await host.Get<IPointOfSaleRepository>().AddUpdatePointOfSaleAsync(new PointOfSale { Name = "Bar", WorkstationNumber = "7", SiteId = (int)site.Id, EFTClientId = (int)client.Id });
             return (site, client, pos);
         }
@@ -81,7 +81,7 @@ namespace OPIBridge.Tests
             Assert.Contains("<strong>Success!</strong> Site \"Hotel\" (id: 1) was added", html);
             Assert.Equal("/Sites/Create", (await PostFormAsync("/UI", "/UI?handler=SiteAdd")).Headers.Location.OriginalString);
 
-            html = await FollowAsync(await PostFormAsync("/EFTClients/Create", "/EFTClients/Create", ("EFTClient.Name", "Desk"), ("EFTClient.Address", "10.0.0.5"), ("EFTClient.Port", "6000"),
+            html = await FollowAsync(await PostFormAsync("/EFTClients/Create", "/EFTClients/Create", ("EFTClient.Name", "Desk"), ("EFTClient.Address", "127.0.0.1"), ("EFTClient.Port", "6000"),
                 ("EFTClient.CloudMode", "true"), ("EFTClient.CloudUsername", "user"), ("EFTClient.CloudPassword", "secret"), ("EFTClient.CloudPairingCode", "1234")), "/UI");
             Assert.Contains("EFT-Client \"Desk\" (id: 1) was added", html);
             var client = await host.Get<IEFTClientRepository>().GetEFTClientAsync(1);
@@ -96,7 +96,7 @@ namespace OPIBridge.Tests
             Assert.Contains("Workstation \"Bar\" (number: 7) was added", html);
             Assert.Contains("<td>Bar</td>", html);
             Assert.Contains("<td>Hotel (HOTEL1)</td>", html);
-            Assert.Contains("<td>Desk (10.0.0.5:6000)</td>", html);
+            Assert.Contains("<td>Desk (127.0.0.1:6000)</td>", html);
 
             html = await GetAsync("/UI?searchString=desk");
             Assert.Contains("<td>Desk</td>", html);
@@ -118,9 +118,9 @@ namespace OPIBridge.Tests
             Assert.Contains("value=\"Desk\"", form);
             Assert.Contains("value=\"secret\"", form);
             var html = await FollowAsync(await PostFormAsync(response.Headers.Location.OriginalString, "/EFTClients/Edit", ("EFTClient.Id", client.Id.ToString()), ("EFTClient.Name", "Desk 2"),
-                ("EFTClient.Address", "10.0.0.6"), ("EFTClient.Port", "6001"), ("EFTClient.CloudMode", "false"), ("EFTClient.CloudUsername", "user"), ("EFTClient.CloudPassword", "secret"), ("EFTClient.CloudPairingCode", "1234")), "/UI");
+                ("EFTClient.Address", "127.0.0.2"), ("EFTClient.Port", "6001"), ("EFTClient.CloudMode", "false"), ("EFTClient.CloudUsername", "user"), ("EFTClient.CloudPassword", "secret"), ("EFTClient.CloudPairingCode", "1234")), "/UI");
             Assert.Contains($"EFT-Client \"Desk 2\" (id: {client.Id}) was updated", html);
-            Assert.Contains("<td>Desk 2 (10.0.0.6:6001)</td>", html);
+            Assert.Contains("<td>Desk 2 (127.0.0.2:6001)</td>", html);
             var stored = await host.Get<IEFTClientRepository>().GetEFTClientAsync((int)client.Id);
             Assert.Equal(("Desk 2", 6001, false, "secret"), (stored.Name, stored.Port, stored.CloudMode, stored.CloudPassword));
         }
@@ -168,7 +168,7 @@ namespace OPIBridge.Tests
             Assert.Contains("<td>12.34</td>", html);
             Assert.Contains("<td>Complete</td>", html);
             Assert.Contains("<td>Bar</td>", html);
-            Assert.Contains("<td>10.0.0.5:6000</td>", html);
+            Assert.Contains("<td>127.0.0.1:6000</td>", html);
             Assert.Contains("<td>000002</td>", html);
 
             var response = await PostFormAsync("/Transactions", "/Transactions", ("TransactionsCount", "20"), ("sortByEFTClientId", "0"), ("sortByWorkStationId", "0"),

@@ -32,7 +32,9 @@ namespace OPIBridge.Tests
                 ["AppSettings:EFTServerAddress"] = "localhost",
                 ["AppSettings:EFTServerPort"] = activationServerPort.ToString(),
             };
+            // No file watchers: many hosts run at once and each watcher takes an inotify instance.
             Host = Microsoft.Extensions.Hosting.Host.CreateDefaultBuilder()
+                .ConfigureHostConfiguration(config => config.AddInMemoryCollection(new Dictionary<string, string> { ["hostBuilder:reloadConfigOnChange"] = "false" }))
                 .ConfigureWebHostDefaults(web => web
                     .UseTestServer()
                     .UseStartup<Startup>()
