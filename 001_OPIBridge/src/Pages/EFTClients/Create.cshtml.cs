@@ -59,22 +59,11 @@ namespace OPIBridge.Pages.EFTClients
             {
                 if (ex is SQLiteException)
                 {
-                    if (ex.Message.Contains("Name already exists"))
+                    AlertMessage = new AlertMessageVM
                     {
-                        AlertMessage = new AlertMessageVM
-                        {
-                            Type = AlertMessageType.Danger,
-                            Message = "EFT-Client \"" + EFTClient.Name + "\" already exist"
-                        };
-                    }
-                    else
-                    {
-                        AlertMessage = new AlertMessageVM
-                        {
-                            Type = AlertMessageType.Danger,
-                            Message = "Database operation exception on create EFT-Client: " + ex.Message
-                        };
-                    }
+                        Type = AlertMessageType.Danger,
+                        Message = "Database operation exception on create EFT-Client: " + ex.Message
+                    };
                 }
                 else
                 {
