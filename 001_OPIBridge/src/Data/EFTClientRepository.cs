@@ -17,10 +17,13 @@ namespace OPIBridge.Data
     {
         private const string SelectEFTClient = "SELECT Id, Name, Address, Port, CloudMode, CloudUsername, CloudPassword, CloudPairingCode, Locked, LockedPointOfSaleId, LockedDateTime, InsertionDateTime FROM EFTClient";
 
-        public EFTClientRepository(IDbFactory dbFactory, ILogger<EFTClientRepository> log)
+        private readonly IPointOfSaleRepository pointOfSaleRepository;
+
+        public EFTClientRepository(IDbFactory dbFactory, ILogger<EFTClientRepository> log, IPointOfSaleRepository pointOfSaleRepository)
         {
             this.dbFactory = dbFactory;
             this.log = log;
+            this.pointOfSaleRepository = pointOfSaleRepository;
         }
 
         public async Task<IEnumerable<EFTClient>> GetEFTClientsAsync()
@@ -108,9 +111,9 @@ namespace OPIBridge.Data
         /// </summary>
         public async Task<bool> DeleteEFTClientAsync(int eftClientId)
         {
+            await pointOfSaleRepository.ResetEFTClientOfPointOfSalesAsync(eftClientId);
             using (var db = dbFactory.CreateWriteDb())
             {
-                await db.ExecuteAsync("UPDATE PointOfSale SET EFTClientId = 0 WHERE EFTClientId = @eftClientId", new { eftClientId });
                 var rows = await db.ExecuteAsync("DELETE FROM EFTClient WHERE Id = @eftClientId", new { eftClientId });
                 return rows == 1;
             }

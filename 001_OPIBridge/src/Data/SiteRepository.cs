@@ -17,10 +17,13 @@ namespace OPIBridge.Data
     {
         private const string SelectSite = "SELECT Id, Name, OPISiteId, InsertionDateTime FROM Site";
 
-        public SiteRepository(IDbFactory dbFactory, ILogger<SiteRepository> log)
+        private readonly IPointOfSaleRepository pointOfSaleRepository;
+
+        public SiteRepository(IDbFactory dbFactory, ILogger<SiteRepository> log, IPointOfSaleRepository pointOfSaleRepository)
         {
             this.dbFactory = dbFactory;
             this.log = log;
+            this.pointOfSaleRepository = pointOfSaleRepository;
         }
 
         public async Task<IEnumerable<Site>> GetSitesAsync()
@@ -71,9 +74,9 @@ namespace OPIBridge.Data
         /// </summary>
         public async Task DeleteSiteAsync(int siteId)
         {
+            await pointOfSaleRepository.ResetSiteIdOfPointOfSalesAsync(siteId);
             using (var db = dbFactory.CreateWriteDb())
             {
-                await db.ExecuteAsync("UPDATE PointOfSale SET SiteId = 0 WHERE SiteId = @siteId", new { siteId });
                 await db.ExecuteAsync("DELETE FROM Site WHERE Id = @siteId", new { siteId });
             }
         }
