@@ -89,6 +89,8 @@ namespace OPIBridge
             Log.Logger = new LoggerConfiguration()
                 // Wire up the dotnet logging to our loggingconfig to enable instrument definitions
                 .ReadFrom.Configuration(config)
+                // Log files go to the folder About shows, beside settings.json.
+                .WriteTo.File(Path.Combine(Path.GetDirectoryName(settingsFile), "Logs", "OPIBridge-.log"), rollingInterval: RollingInterval.Day)
                 .MinimumLevel.ControlledBy(Logging.LoggingLevelSwitch)
                 .CreateLogger();
 

@@ -38,6 +38,15 @@ namespace OPIBridge.Tests
             var workstations = host.Get<IPointOfSaleRepository>();
             ex = await Assert.ThrowsAsync<SQLiteException>(() => workstations.AddUpdatePointOfSaleAsync(new PointOfSale { Name = "Dup", WorkstationNumber = "1", SiteId = site.Id.Value, EFTClientId = (int)client.Id.Value }));
             Assert.Contains("PointOfSale.WorkstationNumber", ex.Message);
+            // An update to a number taken at the site fails with the text the Edit page looks for;
+            // one that keeps its own number saves.
+            var second = await workstations.AddUpdatePointOfSaleAsync(new PointOfSale { Name = "Second", WorkstationNumber = "2", SiteId = site.Id.Value });
+            second.WorkstationNumber = "1";
+            ex = await Assert.ThrowsAsync<SQLiteException>(() => workstations.AddUpdatePointOfSaleAsync(second));
+            Assert.Contains("Name already exists", ex.Message);
+            second.WorkstationNumber = "2";
+            second.Name = "Renamed";
+            Assert.Equal("Renamed", (await workstations.AddUpdatePointOfSaleAsync(second)).Name);
             // The number is unique per site only.
             Assert.NotNull(await workstations.AddUpdatePointOfSaleAsync(new PointOfSale { Name = "Other", WorkstationNumber = "1", SiteId = other.Id.Value }));
         }

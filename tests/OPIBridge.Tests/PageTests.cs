@@ -155,7 +155,7 @@ namespace OPIBridge.Tests
         public async Task Transactions_ListsStoredTransactionsAndFiltersThem()
         {
             var (_, client, pos) = await AddWorkstationAsync();
-            foreach (var (sequenceNo, type, amount) in new[] { ("000001", "01", "000000001234"), ("000002", "03", "000000000500") })
+            foreach (var (sequenceNo, type, amount) in new[] { ("000001", "01", "000000001234"), ("000002", "03", "000000000500"), ("000003", "01", "") })
                 await host.Get<ITxnRepository>().AddUpdateTransactionAsync(new Transaction
                 {
                     SequenceNo = sequenceNo, TransType = type, TransAmount = amount, OtherAmount = "0", State = TxnState.Complete,
@@ -170,6 +170,8 @@ namespace OPIBridge.Tests
             Assert.Contains("<td>Bar</td>", html);
             Assert.Contains("<td>127.0.0.1:6000</td>", html);
             Assert.Contains("<td>000002</td>", html);
+            // An empty amount is stored as NULL and listed as 0.00.
+            Assert.Contains("<td>0.00</td>", html);
 
             var response = await PostFormAsync("/Transactions", "/Transactions", ("TransactionsCount", "20"), ("sortByEFTClientId", "0"), ("sortByWorkStationId", "0"),
                 ("sortByStateId", "0"), ("sortByTypeId", ""), ("FilterBySequenceNo", "000002"));

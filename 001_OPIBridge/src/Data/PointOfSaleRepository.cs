@@ -13,7 +13,7 @@ namespace OPIBridge.Data
     /// <summary>
     /// Workstations in the PointOfSale table. SiteId and EFTClientId are 0 when the workstation has
     /// none. A WorkstationNumber used twice at one site fails with an SQLiteException whose
-    /// message holds "PointOfSale.WorkstationNumber".
+    /// message holds "PointOfSale.WorkstationNumber" on insert and "Name already exists" on update.
     /// </summary>
     public class PointOfSaleRepository : OPIRepositoryBase<PointOfSaleRepository, IDbFactory>, IPointOfSaleRepository
     {

@@ -50,14 +50,21 @@ CREATE TABLE IF NOT EXISTS PointOfSale (
 );
 
 -- Unique within a site. Workstations left without a site (SiteId 0) are not checked, so deleting
--- two sites that both have workstation "1" does not fail. A duplicate fails with
+-- two sites that both have workstation "1" does not fail. A duplicate insert fails with
 -- "UNIQUE constraint failed: PointOfSale.SiteId, PointOfSale.WorkstationNumber".
 CREATE UNIQUE INDEX IF NOT EXISTS PointOfSale_SiteId_WorkstationNumber
 ON PointOfSale (SiteId, WorkstationNumber) WHERE SiteId <> 0;
 
+-- The workstation Edit page recognises an update to a number taken at the site by this text.
+CREATE TRIGGER IF NOT EXISTS PointOfSale_WorkstationNumber_Update BEFORE UPDATE OF SiteId, WorkstationNumber ON PointOfSale
+WHEN NEW.SiteId <> 0 AND EXISTS (SELECT 1 FROM PointOfSale WHERE SiteId = NEW.SiteId AND WorkstationNumber = NEW.WorkstationNumber AND Id <> NEW.Id)
+BEGIN
+    SELECT RAISE(ABORT, 'Name already exists');
+END;
+
 CREATE INDEX IF NOT EXISTS PointOfSale_EFTClientId ON PointOfSale (EFTClientId);
 
--- Transactions. Amounts are the OPI strings as received (minor units, e.g. "1000" = 10.00);
+-- Transactions. Amounts are the OPI strings as received (minor units, e.g. "1000" = 10.00; NULL when empty);
 -- State is the TxnState number and EFTTransType the single-character code.
 CREATE TABLE IF NOT EXISTS Txn (
     Id INTEGER PRIMARY KEY,

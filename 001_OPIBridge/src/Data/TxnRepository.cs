@@ -12,7 +12,8 @@ namespace OPIBridge.Data
 {
     /// <summary>
     /// Transactions in the Txn table. Amounts are kept as the OPI strings they came in (minor
-    /// units), State as the TxnState number and EFTTransType as a one-character string.
+    /// units; an empty amount is stored as NULL, like a missing one), State as the TxnState number
+    /// and EFTTransType as a one-character string.
     /// </summary>
     public class TxnRepository : OPIRepositoryBase<TxnRepository, IDbFactory>, ITxnRepository
     {
@@ -22,7 +23,7 @@ namespace OPIBridge.Data
         private const string SelectTxn = "SELECT " + Columns + " FROM Txn t";
 
         private const string SetColumns = "State = @State, PointOfSaleId = @PointOfSaleId, EFTClientId = @EFTClientId, SequenceNo = @SequenceNo, TransType = @TransType, " +
-            "EFTTransType = @EFTTransType, TransAmount = @TransAmount, OtherAmount = @OtherAmount, RespCode = @RespCode, RespText = @RespText, RRN = @RRN, AuthCode = @AuthCode, " +
+            "EFTTransType = @EFTTransType, TransAmount = NULLIF(@TransAmount, ''), OtherAmount = NULLIF(@OtherAmount, ''), RespCode = @RespCode, RespText = @RespText, RRN = @RRN, AuthCode = @AuthCode, " +
             "PAN = @PAN, ExpiryDate = @ExpiryDate, IssuerId = @IssuerId, EntryMode = @EntryMode, OfflineFlag = @OfflineFlag, MerchantId = @MerchantId, TerminalId = @TerminalId, " +
             "IndustryCode = @IndustryCode, PrintData = @PrintData";
 
@@ -119,7 +120,7 @@ namespace OPIBridge.Data
                     param.Add("Now", DateTime.Now);
                     await db.ExecuteAsync("INSERT INTO Txn (State, PointOfSaleId, EFTClientId, InsertionDateTime, SequenceNo, TransType, EFTTransType, TransAmount, OtherAmount, " +
                         "RespCode, RespText, RRN, AuthCode, PAN, ExpiryDate, IssuerId, EntryMode, OfflineFlag, MerchantId, TerminalId, IndustryCode, PrintData) " +
-                        "VALUES (@State, @PointOfSaleId, @EFTClientId, @Now, @SequenceNo, @TransType, @EFTTransType, @TransAmount, @OtherAmount, " +
+                        "VALUES (@State, @PointOfSaleId, @EFTClientId, @Now, @SequenceNo, @TransType, @EFTTransType, NULLIF(@TransAmount, ''), NULLIF(@OtherAmount, ''), " +
                         "@RespCode, @RespText, @RRN, @AuthCode, @PAN, @ExpiryDate, @IssuerId, @EntryMode, @OfflineFlag, @MerchantId, @TerminalId, @IndustryCode, @PrintData)", param);
                     id = dbFactory.GetIdentity(db);
                 }
