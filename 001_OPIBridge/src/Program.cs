@@ -82,7 +82,7 @@ namespace OPIBridge
             Logging.LoggingLevelSwitch = new LoggingLevelSwitch(LogEventLevel.Warning);
 
             // Apply config to Logger
-            LogEventLevel? minimumloglevel = config.GetSection("Serilog")?.GetValue<LogEventLevel>("MinimumLevel");
+            LogEventLevel? minimumloglevel = config.GetSection("Serilog")?.GetValue<LogEventLevel?>("MinimumLevel");
             // The Serilog MinimumLevel from appsettings.json drives the shared level switch, so
             // the level can be changed later through Logging.LoggingLevelSwitch.
             Logging.LoggingLevelSwitch.MinimumLevel = (minimumloglevel == null) ? LogEventLevel.Information : (LogEventLevel)minimumloglevel;

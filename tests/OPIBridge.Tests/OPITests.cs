@@ -4,7 +4,11 @@ using OPIBridge.Data.Interface;
 using OPIBridge.Model;
 using OPIBridge.Model.OPI;
 using OPIBridge.OPI.Util;
+using Serilog;
+using Serilog.Core;
+using Serilog.Events;
 using System;
+using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text;
@@ -20,12 +24,20 @@ namespace OPIBridge.Tests
     public sealed class OPITests : IDisposable
     {
         private readonly EFTClientServer eftClientServer = new EFTClientServer(0);
-        private readonly TestHostFactory host = new TestHostFactory();
+        private sealed class LogSink : ILogEventSink
+        {
+            public readonly StringWriter Text = new StringWriter();
+            public void Emit(LogEvent logEvent) { lock (Text) logEvent.RenderMessage(Text); }
+        }
+
+        private readonly LogSink log = new LogSink();
+        private readonly TestHostFactory host;
         private EFTClient eftClient;
         private PointOfSale pointOfSale;
 
         public OPITests()
         {
+            host = new TestHostFactory(logger: new LoggerConfiguration().MinimumLevel.Debug().WriteTo.Sink(log).CreateLogger());
             eftClientServer.Start();
         }
 
@@ -66,9 +78,12 @@ namespace OPIBridge.Tests
         {
             await BindWorkstationAsync();
 
-            var response = await PostAsync(host.Client, Request("000001"));
+            var response = await PostAsync(host.Client, Request("000001").Replace("</POSInfo>", "</POSInfo><PAN>4111111111111111</PAN><ExpiryDate>2812</ExpiryDate>"));
 
             Assert.Equal(("00", "TRANSACTION APPROVED"), (response.RespCode, response.RespText));
+            // The request body is logged at Debug with the card data masked.
+            Assert.Contains("<PAN>****</PAN><ExpiryDate>****</ExpiryDate>", log.Text.ToString());
+            Assert.DoesNotContain("4111111111111111", log.Text.ToString());
             Assert.Equal("000001", response.SequenceNo);
             Assert.Equal("N", response.OfflineFlag);
             Assert.False(string.IsNullOrEmpty(response.AuthCode));

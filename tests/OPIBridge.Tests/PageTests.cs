@@ -1,3 +1,4 @@
+using Dapper;
 using OPIBridge.Data.Interface;
 using OPIBridge.Model;
 using OPIBridge.Util;
@@ -138,13 +139,16 @@ namespace OPIBridge.Tests
         }
 
         [Fact]
-        public async Task DeleteLink_RemovesWorkstation()
+        public async Task DeleteButton_RemovesWorkstation()
         {
             var (_, _, pos) = await AddWorkstationAsync();
             var delete = $"/UI?id={pos.Id}&handler=PointOfSaleDelete";
-            Assert.Contains($"href=\"{delete}\"", await GetAsync("/UI"));
+            Assert.Contains($"action=\"{delete}\"", await GetAsync("/UI"));
+            // A plain GET of the handler's address deletes nothing.
+            await host.Client.GetAsync(delete);
+            Assert.Single(await host.Get<IPointOfSaleRepository>().GetPointOfSalesAsync());
 
-            var html = await FollowAsync(await host.Client.GetAsync(delete), "/UI");
+            var html = await FollowAsync(await PostFormAsync("/UI", delete), "/UI");
 
             Assert.Contains("Workstation deleted", html);
             Assert.DoesNotContain("<td>Bar</td>", html);
@@ -178,6 +182,11 @@ namespace OPIBridge.Tests
             html = await response.Content.ReadAsStringAsync();
             Assert.Contains("<td>000002</td>", html);
             Assert.DoesNotContain("<td>000001</td>", html);
+
+            // When the transactions cannot be read the page still loads and says why.
+            using (var db = host.Get<IDbFactory>().CreateWriteDb())
+                db.Execute("ALTER TABLE Txn RENAME TO TxnAside");
+            Assert.Contains("<strong>Error!</strong> Failed to load transactions: SQL logic error", await GetAsync("/Transactions"));
         }
 
         [Fact]

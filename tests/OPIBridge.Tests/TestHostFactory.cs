@@ -23,7 +23,7 @@ namespace OPIBridge.Tests
         public IServiceProvider Services => Host.Services;
         private readonly string databaseFilename = "test-" + Guid.NewGuid().ToString("N") + ".db";
 
-        public TestHostFactory(int activationServerPort = 9)
+        public TestHostFactory(int activationServerPort = 9, ILogger logger = null)
         {
             Logging.LoggingLevelSwitch ??= new LoggingLevelSwitch();
             var settings = new Dictionary<string, string>
@@ -38,7 +38,7 @@ namespace OPIBridge.Tests
                 .ConfigureWebHostDefaults(web => web
                     .UseTestServer()
                     .UseStartup<Startup>()
-                    .UseSerilog()
+                    .UseSerilog(logger)
                     .ConfigureAppConfiguration(config => config.AddInMemoryCollection(settings)))
                 .Build();
             Host.Start();

@@ -9,6 +9,7 @@ using OPIBridge.Model.OPI;
 using OPIBridge.OPI.Util;
 using OPIBridge.Util;
 using System;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using LANTARIX.WebAPI.Logging;
 
@@ -54,7 +55,8 @@ namespace OPIBridge.Controllers
 
                 string rawBodyString = await this.Request.GetRawBodyStringAsync();
 
-                log.DebugEx(ta => ta.Set($"{rawBodyString}"));
+                // Card number and expiry date are masked before the body is logged.
+                log.DebugEx(ta => ta.Set(Regex.Replace(rawBodyString, "<(PAN|ExpiryDate)>[^<]*<", "<$1>****<")));
 
                 log.InfoEx(ta => ta.Set("Deserializing..."));
 

@@ -166,7 +166,7 @@ namespace OPIBridge.Controllers
                     ExpiryDate = request.ExpiryDate
                 };
 
-                r.SequenceNo = DateTime.Now.ToString("MMddhhmm") + x.ToString("00");
+                r.SequenceNo = DateTime.Now.ToString("MMddHHmm") + x.ToString("00");
                 double rDouble = Math.Round(rand.NextDouble() * 100, 2);
                 r.TransAmount = rDouble.ToString();
                 r.SiteId = ws.OPISiteId.ToString();

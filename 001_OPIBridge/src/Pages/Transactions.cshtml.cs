@@ -18,6 +18,8 @@ namespace OPIBridge.Pages
         private readonly IEFTClientRepository eFTClientRepository;
         private readonly IPointOfSaleRepository pointOfSaleRepository;
         private readonly IMapHelper mapHelper;
+        public AlertMessageVM AlertMessage { get; set; }
+        public bool ShowMessage { get => AlertMessage != null; }
         [BindProperty]
         public List<TransactionVM> Transactions { get; set; }
         [Range(1, 9999, ErrorMessage = "Please enter a value between 1-9999")]
@@ -61,7 +63,7 @@ namespace OPIBridge.Pages
         {
             sortByStateId = -1;
             Transactions = GetTransactions()?.Result;
-            TransactionsCount = Transactions.Count();
+            TransactionsCount = Transactions?.Count() ?? 0;
             SetEFTClients();
             SetTypes();
             SetStates();
@@ -104,8 +106,9 @@ namespace OPIBridge.Pages
                 Txn = (await txnRepository.GetTransactionsAsync(pageSize, sortByEFTClientId, sortByWorkStationId, sortByStateId, sortByTypeId, sortByOpiNo, sortByAmount, sortByOtherAmount, FilterBySequenceNo)).ToList().ConvertAll(m => mapHelper.TransactionToViewModel(m));
                 Txn.RemoveAll(item => item == null || item.Transaction == null);
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                AlertMessage = new AlertMessageVM { Type = AlertMessageType.Danger, Message = "Failed to load transactions: " + ex.Message };
                 return null;
             }
 

@@ -92,7 +92,7 @@ namespace OPIBridge.Pages
             return RedirectToPage("/EFTClients/Create");
         }
 
-        public async Task<IActionResult> OnGetEFTClientDeleteAsync(int id)
+        public async Task<IActionResult> OnPostEFTClientDeleteAsync(int id)
         {
             await eftClientRepository.DeleteEFTClientAsync(id);
             var alert = new AlertMessageVM
@@ -118,7 +118,7 @@ namespace OPIBridge.Pages
             return RedirectToPage("/PointOfSales/Create");
         }
 
-        public async Task<IActionResult> OnGetPointOfSaleDeleteAsync(int id)
+        public async Task<IActionResult> OnPostPointOfSaleDeleteAsync(int id)
         {
             await pointOfSaleRepository.DeletePointOfSaleAsync(id);
             var alert = new AlertMessageVM
@@ -144,7 +144,7 @@ namespace OPIBridge.Pages
             return RedirectToPage("/Sites/Create");
         }
 
-        public async Task<IActionResult> OnGetSiteDeleteAsync(int id)
+        public async Task<IActionResult> OnPostSiteDeleteAsync(int id)
         {
             await siteRepository.DeleteSiteAsync(id);
             var alert = new AlertMessageVM

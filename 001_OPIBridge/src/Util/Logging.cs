@@ -53,6 +53,9 @@ namespace OPIBridge.Util
                 case "4":
                     v = LogEventLevel.Error;
                     break;
+                case "5":
+                    v = LogEventLevel.Fatal;
+                    break;
                 default:
                     break;
             }

@@ -174,8 +174,8 @@ namespace OPIBridge.Model.OPI
         /// <summary>
         /// Returns (code, text). A true success flag always yields ("00", "TRANSACTION APPROVED")
         /// whatever responseCode holds. Otherwise the result is the mapped code if one exists, or
-        /// PT with text taken from the terminal. For example, ("S8", ...) becomes ("91", "HOST OR
-        /// SWITCH UNAVAILABLE").
+        /// PT with text taken from the terminal, led by the code when the text lacks it. For
+        /// example, ("S8", ...) becomes ("91", "HOST OR SWITCH UNAVAILABLE").
         /// </summary>
         public static (string, string) Get(bool success, string responseCode, string responseText)
         {
@@ -183,7 +183,7 @@ namespace OPIBridge.Model.OPI
                 return (RC00Approved.Code, RC00Approved.Text);
             else if (responseMappings.ContainsKey(responseCode))
                 return (responseMappings[responseCode].Code, responseMappings[responseCode].Text);
-            else if (responseText?.Length > 0 && responseText.Contains(responseCode))
+            else if (responseText?.Length > 0 && !responseText.Contains(responseCode))
                 return (RCPTTerminalDefined.Code, responseCode + " - " + responseText);
             else
                 return (RCPTTerminalDefined.Code, responseText);

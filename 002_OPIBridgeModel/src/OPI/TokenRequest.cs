@@ -7,7 +7,7 @@ namespace OPIBridge.Model.OPI
         /// <summary>
         /// Same 20 to 25 character rule as TransDateTime on TransactionRequest.
         /// </summary>
-        [RegularExpression(@"^[0-9:+-T]*")]
+        [RegularExpression(@"^[0-9:+\-T]*")]
         [MinLength(20)]
         [StringLength(25)]
         [Required]

@@ -19,7 +19,7 @@ namespace OPIBridge.Model.OPI
         /// MinLength and StringLength together allow 20 to 25 characters; Required rejects null or
         /// empty.
         /// </summary>
-        [RegularExpression(@"^[0-9:+-T]*")]
+        [RegularExpression(@"^[0-9:+\-T]*")]
         [MinLength(20)]
         [StringLength(25)]
         [Required]
@@ -77,9 +77,9 @@ namespace OPIBridge.Model.OPI
         [StringLength(1)]
         public string LodgingCode { get; set; }
         /// <summary>
-        /// The unescaped dot matches any one character, not just a decimal point.
+        /// Digits with at most one decimal point.
         /// </summary>
-        [RegularExpression(@"^[0-9]*.{0,1}[0-9]*$")]
+        [RegularExpression(@"^[0-9]*\.{0,1}[0-9]*$")]
         [StringLength(13)]
         public string RoomRate { get; set; }
         [StringLength(80)]
@@ -109,7 +109,7 @@ namespace OPIBridge.Model.OPI
         /// </summary>
         [StringLength(25)]
         [MinLength(20)]
-        [RegularExpression(@"^[0-9:+-T]*")]
+        [RegularExpression(@"^[0-9:+\-T]*")]
         public string OriginalTime { get; set; }
         #endregion
         #region check data - POS 15 specifics

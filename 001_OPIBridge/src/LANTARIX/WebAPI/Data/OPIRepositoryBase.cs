@@ -45,6 +45,9 @@ namespace LANTARIX.WebAPI.Data
             // rows.
             log.DebugEx(tr => tr.Set(5001, "{StoredProcedure} response in {DbTurnaroundTime} msecs. ResultCode:{StoredProcedureResultCode} ResultText:{StoredProcedureResultText}", storedProc, (Environment.TickCount - tc), result?.ResultCode, result?.ResultText));
 
+            // No row at all is a database error too.
+            if (result == null)
+                throw new DbSpException<T>(new StoredProcResult<T> { ResultCode = ResultCode.Error, ResultText = storedProc + " returned no result" });
             // throw an exception for any error that has occurred
             if (result.ResultCode != LANTARIX.WebAPI.Data.ResultCode.OK)
             {
