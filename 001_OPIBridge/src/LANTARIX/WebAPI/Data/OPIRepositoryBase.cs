@@ -39,15 +39,11 @@ namespace LANTARIX.WebAPI.Data
             var tc = Environment.TickCount;
             // Call the stored procedure
             IEnumerable<StoredProcResult<T>> resultSet = await db.QueryAsync<StoredProcResult<T>>(storedProc, param, commandType: CommandType.StoredProcedure);
-            // Only the first row of the result set is used; any further rows are ignored.
-            var result = resultSet.FirstOrDefault();
-            // The null-conditional reads let this log line run even when the procedure returned no
-            // rows.
+            // Only the first row of the result set is used; any further rows are ignored. No row at
+            // all counts as an Error result, so it is logged and thrown below like any other.
+            var result = resultSet.FirstOrDefault() ?? new StoredProcResult<T> { ResultCode = ResultCode.Error, ResultText = storedProc + " returned no result" };
             log.DebugEx(tr => tr.Set(5001, "{StoredProcedure} response in {DbTurnaroundTime} msecs. ResultCode:{StoredProcedureResultCode} ResultText:{StoredProcedureResultText}", storedProc, (Environment.TickCount - tc), result?.ResultCode, result?.ResultText));
 
-            // No row at all is a database error too.
-            if (result == null)
-                throw new DbSpException<T>(new StoredProcResult<T> { ResultCode = ResultCode.Error, ResultText = storedProc + " returned no result" });
             // throw an exception for any error that has occurred
             if (result.ResultCode != LANTARIX.WebAPI.Data.ResultCode.OK)
             {
