@@ -21,9 +21,9 @@ namespace OPIBridge.Util
             }
             var txn = mapper.Map<Transaction, TransactionVM>(transaction);
             txn.Transaction = transaction;
-            txn.TxnAmount = string.Format("{0:N2}", (System.Convert.ToDecimal(((Model.OPI.Transaction)transaction).TransAmount) / 100));
-            txn.OtherAmount = string.Format("{0:N2}", (System.Convert.ToDecimal(((Model.OPI.Transaction)transaction).OtherAmount) / 100));
-            txn.TransType = GetTransactionTypeDescription(((Model.OPI.Transaction)transaction).TransType);
+            txn.TxnAmount = string.Format("{0:N2}", (System.Convert.ToDecimal(transaction.TransAmount) / 100));
+            txn.OtherAmount = string.Format("{0:N2}", (System.Convert.ToDecimal(transaction.OtherAmount) / 100));
+            txn.TransType = GetTransactionTypeDescription(transaction.TransType);
             txn.TxnState = Regex.Replace(transaction.State.ToString(), "[A-Z]{1,}", " $0").Trim();
             return txn;
         }
