@@ -96,8 +96,7 @@ namespace OPIBridge.Controllers
 
                 foreach (var ws in wsnos.Distinct())
                 {
-                    Task<List<TransactionResponse>> tt = Task.Run<List<TransactionResponse>>(async () => await RunTaskAsync(request, count, ws));
-                    tasks.Add(tt);
+                    tasks.Add(Task.Run(() => RunTaskAsync(request, count, ws)));
                 }
 
                 await Task.WhenAll(tasks);
