@@ -42,14 +42,14 @@ namespace LANTARIX.WebAPI.Data
             // Only the first row of the result set is used; any further rows are ignored. No row at
             // all counts as an Error result, so it is logged and thrown below like any other.
             var result = resultSet.FirstOrDefault() ?? new StoredProcResult<T> { ResultCode = ResultCode.Error, ResultText = storedProc + " returned no result" };
-            log.DebugEx(tr => tr.Set(5001, "{StoredProcedure} response in {DbTurnaroundTime} msecs. ResultCode:{StoredProcedureResultCode} ResultText:{StoredProcedureResultText}", storedProc, (Environment.TickCount - tc), result?.ResultCode, result?.ResultText));
+            log.DebugEx(tr => tr.Set(5001, "{StoredProcedure} response in {DbTurnaroundTime} msecs. ResultCode:{StoredProcedureResultCode} ResultText:{StoredProcedureResultText}", storedProc, (Environment.TickCount - tc), result.ResultCode, result.ResultText));
 
             // throw an exception for any error that has occurred
             if (result.ResultCode != LANTARIX.WebAPI.Data.ResultCode.OK)
             {
                 // This is logged before the switch, so every failure code leaves an error entry
                 // whichever exception type follows.
-                log.ErrorEx(tr => tr.Set(5101, "Error result from stored procedure {StoredProcedure}. ResultCode:{ResultCode} ResultText:{ResultText}", storedProc, result?.ResultCode, result?.ResultText));
+                log.ErrorEx(tr => tr.Set(5101, "Error result from stored procedure {StoredProcedure}. ResultCode:{ResultCode} ResultText:{ResultText}", storedProc, result.ResultCode, result.ResultText));
                 // The result code can be either an error from the stored procedure itself, or a PDB specific error
                 switch (result.ResultCode)
                 {
